@@ -181,7 +181,7 @@ namespace MultiSearch
 
 				gsExportFilename = lib_Config.UserAppDataDirectory(gsExportFilename);
 
-				gsUserAgent = lib_Config.GetSettings("userAgent", "Mozilla/5.0 (Windows; U; Windows NT)");
+				lib_Web.gsUserAgent = gsUserAgent = lib_Config.GetSettings("userAgent", "Mozilla/5.0 (Windows; U; Windows NT)");
 				gnMaxNbResultsTotal = lib_Config.GetSettings("maxNbResultsTotal", 100);
 				gnMaxNbResultsPerSite = lib_Config.GetSettings("maxNbResultsPerSite", 100);
 				gnDefaultNbResults = lib_Config.GetSettings("defaultNbResults", 30);

@@ -127,6 +127,61 @@ namespace MultiSearch
 		#region Ctor and result function
 
 		/// <summary>
+		/// Reads one row of a site file, columns in geConf order. frmMain guarantees only 5
+		/// columns: the missing ones are empty or 0. A column that is not a number throws a
+		/// FormatException, which frmMain reports as an incorrect file format.
+		/// </summary>
+		public SearchSite(string[] lsConfig, gdResultFound fResultFound, gdUpdateStatus fUpdateStatus, gdThreadEnd fThreadEnd,
+			int nMsecBetweenRequests, List<string[]> lsExcludedSite, List<string[]> lsExcludedTitle, int nMaxResultsPerSite)
+		{
+			glsConfig = lsConfig;
+			gfResultFound = fResultFound;
+			gfUpdateStatus = fUpdateStatus;
+			gfThreadEnd = fThreadEnd;
+			gnMsecBetweenRequests = nMsecBetweenRequests;
+			glsExcludedSite = lsExcludedSite;
+			glsExcludedTitle = lsExcludedTitle;
+			gnMaxResultsPerSite = nMaxResultsPerSite;
+
+			gnFirstResult = GetConfNumber(geConf.PageNumA);
+			gnResultsPerPage = GetConfNumber(geConf.PageNumB);
+			glsSiteOnlyFilter = GetConfString(geConf.SiteOnlyFilter).Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+
+			// bit i of the options column sets geOption i
+			int nOptions = GetConfNumber(geConf.Options);
+			gnOption = new bool[Enum.GetNames(typeof(geOption)).Length];
+			for (int i = 0; i < gnOption.Length; i++)
+				gnOption[i] = (nOptions & (1 << i)) != 0;
+
+			gsResultParameter = GetConfString(geConf.UrlExtractor);
+			gsDefaultAutoCompleteProtocol = GetConfString(geConf.DefaultProtocol);
+			if (gsDefaultAutoCompleteProtocol.Length == 0)
+				gsDefaultAutoCompleteProtocol = "http";
+
+			gsCustomExtractStart = GetConfString(geConf.JsUrlStart);
+			gsCustomExtractEnd = GetConfString(geConf.JsUrlEnd);
+			gbCustomExtract = gsCustomExtractStart.Length > 0 && gsCustomExtractEnd.Length > 0;
+			gnCustomRemoveStart = GetConfNumber(geConf.JsStartShift);
+			gnCustomRemoveEnd = GetConfNumber(geConf.JsEndShift);
+			gsParamAutoName = GetConfString(geConf.AttributsAutoName).Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		}
+
+		private string GetConfString(geConf eColumn)
+		{
+			if ((int)eColumn >= glsConfig.Length)
+				return string.Empty;
+			return glsConfig[(int)eColumn];
+		}
+
+		private int GetConfNumber(geConf eColumn)
+		{
+			string sValue = GetConfString(eColumn).Trim();
+			if (sValue.Length == 0)
+				return 0;
+			return int.Parse(sValue);
+		}
+
+		/// <summary>
 		/// Wraps one result with its engine source and base URL and passes it on. Rank is 1-based,
 		/// so the first kept result has rank gnNbResults+1 = 1.
 		/// </summary>

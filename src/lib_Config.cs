@@ -401,6 +401,14 @@ namespace MultiSearch
         }
         #endregion
         #region ##### Generate parameters that can be used inside filenames #####
+        /// <summary>
+        /// Indexes the {key, value} pairs that AddEnvironment and AddSpecialFolders add.
+        /// </summary>
+        public enum geSpec
+        {
+            Key = 0,
+            Value
+        };
         #region Generate environment variables
         public static void AddEnvironment(List<string[]> lsReturn)
         {
