@@ -91,18 +91,15 @@ namespace MultiSearch
             sHttpWebRequest.Credentials = ncCredential;
 
             sHttpWebRequest.ContentType = "application/x-www-form-urlencoded";
-            sHttpWebRequest.ContentLength = sParams.Length;
+            // The body goes out as bytes: a StreamWriter would put the encoding's preamble (the
+            // UTF-8 byte order mark) before the parameters, beyond ContentLength.
+            byte[] abParams = (eDatasFormat ?? new UTF8Encoding(false)).GetBytes(sParams);
+            sHttpWebRequest.ContentLength = abParams.Length;
 
-            StreamWriter swPostStream;
-            if (eDatasFormat == null)
-                swPostStream = new StreamWriter(sHttpWebRequest.GetRequestStream());
-            else
-                swPostStream = new StreamWriter(sHttpWebRequest.GetRequestStream(), eDatasFormat);
-            if (swPostStream == null)
-                return string.Empty;
+            Stream swPostStream = sHttpWebRequest.GetRequestStream();
             try
             {
-                swPostStream.Write(sParams);
+                swPostStream.Write(abParams, 0, abParams.Length);
             }
             finally { swPostStream.Close(); }
 
