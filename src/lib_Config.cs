@@ -499,9 +499,10 @@ namespace MultiSearch
             // no copy will be made, the file directly used for that directory
             if (gbPortableEdition)
             {
-                // This path stays relative, so it resolves against the current working directory,
-                // not the executable folder.
-                return gsDefaultProfileDir + sFile;
+                // This path resolves against the current working directory, not the executable
+                // folder. It is made full because Mono, even with MONO_IOMAP, does not map the
+                // backslashes of a relative path when it tests, deletes or moves a file.
+                return Path.GetFullPath(gsDefaultProfileDir + sFile);
             }
             
             string sBaseDir = Application.UserAppDataPath;
