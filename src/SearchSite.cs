@@ -612,7 +612,7 @@ namespace MultiSearch
 
 					if (nTagStart > -1)
 					{
-						nAttributite = sLowPageContent.IndexOf('>', nStart);		//' end of opening link tag
+						nAttributite = sLowTitleContent.IndexOf('>', nTagStart);		//' end of the img tag
 
 						string sFoundTitle2;
 						nAttrEndOut = GetTagAttributeValue(nTagStart, nAttributite, "alt", 3, sTitleContent, sLowTitleContent, out sFoundTitle2);
