@@ -987,6 +987,9 @@ namespace MultiSearch
       bttSearch.Enabled = bEnable;
       bttPlus.Enabled = bEnable && bHasResults;
       lsbResults.Enabled = bEnable;
+      // A new type or reloaded settings would replace the site list that a search waits on.
+      cmbSearchTypes.Enabled = bEnable;
+      tsmiItemReloadSettings.Enabled = bEnable;
 
       tsmiItemExportResults.Enabled = bEnable && bHasResults;
       tsmiItemOpenAllResults.Enabled = bEnable && bHasResults;

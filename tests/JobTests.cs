@@ -95,11 +95,17 @@ namespace MultiSearch.Tests
         public void SearchListsFilteredRowsUpToTheMaximum()
         {
             Start();
+            // while the search runs, neither the type nor the settings can be changed under it
+            List<bool> lbChangeable = new List<bool>();
+            gfMain.TextChanged += (s, e) => { if (gfMain.Text.Contains("Searching"))
+                lbChangeable.Add(Get<ComboBox>("cmbSearchTypes").Enabled || Get<ToolStripMenuItem>("tsmiItemReloadSettings").Enabled); };
 
             Assert.Equal(new object[] { "One (a.example/one)", "Three (ftp://files.example/three)", "Four (c.example/four)" },
                 Search("  solar power ", 3));
             Assert.EndsWith(" - Search completed: 3 results found, 2 links blocked", gfMain.Text);
             Assert.Equal("solar power", Get<TextBox>("txbSearch").Text);
+            Assert.Equal(new[] { false }, lbChangeable);
+            Assert.True(Get<ComboBox>("cmbSearchTypes").Enabled);
         }
 
         [Fact]
