@@ -80,7 +80,7 @@ namespace MultiSearch
                     this.cbxMatchMode.SelectedIndex = 0;
                     break;
                 case "rbnCase2":
-                    this.cbxMatchMode.SelectedIndex = 2;
+                    this.cbxMatchMode.SelectedIndex = 0;
                     break;
                 case "rbnCase3":
                     this.cbxMatchMode.SelectedIndex = 1;

@@ -173,6 +173,14 @@ namespace MultiSearch.Tests
 
             Assert.Equal(new[] { "blocked.example", "http://www.a.example/|1" }, ProfileLines("excludedSites.conf"));
             Assert.True(form.IsDisposed);
+
+            // the domain with its first folder is found anywhere in an address
+            form = new frmExcludeUrl();
+            form.InitParameters("http://www.a.example/dir/page");
+            form.Show();
+            Profile.Get<RadioButton>(form, "rbnCase2").Checked = true;
+            Profile.Call(form, "btnOk_Click", null, EventArgs.Empty);
+            Assert.Equal(".a.example/dir", ProfileLines("excludedSites.conf")[2]);
         }
 
         [Fact]
