@@ -210,8 +210,6 @@ namespace MultiSearch
                 if (!File.Exists(gsLogFile))
                     CreateHeader();
 
-                sDateTime = DateTime.Now.ToUniversalTime();
-
                 // All collected errors go out as one batch of rows, in the order they were added,
                 // with a single file open.
                 lasLog = new string[elMsgExcept.gloErrors.Count][];
@@ -220,6 +218,8 @@ namespace MultiSearch
                     // Entries must follow ErrList's layout {DateTime, string, Exception}. A
                     // mismatched entry throws, is caught, and the method returns true.
                     sLocalDateTime = (DateTime)elMsgExcept.gloErrors[nIndex][0];
+                    // each row keeps the time its error was collected, in UTC like the other rows
+                    sDateTime = sLocalDateTime.ToUniversalTime();
                     sMessage = (string)elMsgExcept.gloErrors[nIndex][1];
                     eException = (Exception)elMsgExcept.gloErrors[nIndex][2];
 

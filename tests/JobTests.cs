@@ -239,6 +239,14 @@ namespace MultiSearch.Tests
             Assert.Contains("newSearch,\"terms: \"\"solar power\"\"\"", sLog);
             Assert.Contains("newSearch,URL(get): http://search.example/find?q=solar+power,", sLog);
 
+            // errors collected earlier are logged with their own time
+            ErrList elErrors = new ErrList();
+            elErrors.TrackMessage("late ${1}", new[] { "error" }, null);
+            DateTime dtUtc = new DateTime(2001, 2, 3, 4, 5, 6, DateTimeKind.Utc);
+            elErrors.gloErrors[0][0] = dtUtc.ToLocalTime();
+            Assert.False(new lib_Log("check", "").TrackMessage(elErrors));
+            Assert.Equal(dtUtc.ToShortDateString() + "," + dtUtc.ToLongTimeString() + ",check,late error,,,", ProfileLines("global-log.csv").Last());
+
             Start("settings.conf", "disableLog;1\n" + File.ReadAllText(Path.Combine(Profile.BinDir, "default", "settings.conf")));
             Search("solar power", 2);
             Assert.False(File.Exists(Path.Combine(gsProfile, "global-log.csv")));
