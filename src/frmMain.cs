@@ -845,7 +845,7 @@ namespace MultiSearch
       // even if its position changed.
       String sSearchTypeName = null;
       if (cmbSearchTypes.SelectedIndex > -1) {
-        sSearchTypeName = Program.glsSearchType[cmbSearchTypes.SelectedIndex][0];
+        sSearchTypeName = (String) cmbSearchTypes.SelectedItem;
       }
 
       lsbResults.Items.Clear();
