@@ -458,6 +458,7 @@ namespace MultiSearch
     private int gnMaxResultsTotal;
     private Exception geLastFailure = null;
     private String[] glsLastFailedSite = null;
+    private Object goLockFailure = new Object();
 
     private const String gsUrlHomepage = "http://www.project.example/";
     private const String gsUrlGetSupport = "https://www.project.example/support";
@@ -566,8 +567,11 @@ namespace MultiSearch
       // A null exception is a normal end and changes nothing. A failure stops all sites, and only
       // the most recent failing site is kept for the report.
       if (eFailure != null) {
-        geLastFailure = eFailure;
-        glsLastFailedSite = lsConfig;
+        // Sites fail on their own threads: the lock keeps each failure with its own site.
+        lock (goLockFailure) {
+          geLastFailure = eFailure;
+          glsLastFailedSite = lsConfig;
+        }
         ThreadStop( );
       }
     }
