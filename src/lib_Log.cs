@@ -143,9 +143,6 @@ namespace MultiSearch
 
             try
             {
-                if (!File.Exists(gsLogFile))
-                    CreateHeader();
-
                 // Date and Time are written in UTC, formatted with the current culture.
                 sDateTime = DateTime.Now.ToUniversalTime();
 
@@ -169,13 +166,14 @@ namespace MultiSearch
                         eException.StackTrace} };
 
                 lock (oLockWrite) {
+                    // The header is written under the lock, so that no row written meanwhile is
+                    // cut off; an overwrite starts the file again with it.
+                    if (bOverwriteLog || !File.Exists(gsLogFile))
+                        CreateHeader();
                     StreamWriter swLogger = null;
                     try
                     {
-                        if (bOverwriteLog)
-                            swLogger = new StreamWriter(gsLogFile, false, geCsvFile);
-                        else
-                            swLogger = new StreamWriter(gsLogFile, true, geCsvFile);
+                        swLogger = new StreamWriter(gsLogFile, true, geCsvFile);
                         lib_FileCsv.WriteFile(swLogger, lasLog, -1);
                     }
                     finally {
@@ -207,9 +205,6 @@ namespace MultiSearch
 
             try
             {
-                if (!File.Exists(gsLogFile))
-                    CreateHeader();
-
                 // All collected errors go out as one batch of rows, in the order they were added,
                 // with a single file open.
                 lasLog = new string[elMsgExcept.gloErrors.Count][];
@@ -244,13 +239,14 @@ namespace MultiSearch
                 }
 
                 lock (oLockWrite) {
+                    // The header is written under the lock, so that no row written meanwhile is
+                    // cut off; an overwrite starts the file again with it.
+                    if (bOverwriteLog || !File.Exists(gsLogFile))
+                        CreateHeader();
                     StreamWriter swLogger = null;
                     try
                     {
-                        if (bOverwriteLog)
-                            swLogger = new StreamWriter(gsLogFile, false, geCsvFile);
-                        else
-                            swLogger = new StreamWriter(gsLogFile, true, geCsvFile);
+                        swLogger = new StreamWriter(gsLogFile, true, geCsvFile);
                         lib_FileCsv.WriteFile(swLogger, lasLog, -1);
                     }
                     finally {
