@@ -304,14 +304,15 @@ namespace MultiSearch
                 // ${1} missing" with {"a.txt"} gives "File a.txt missing".
                 for (int i = 0; i < sMsgValues.Length; i++)
                     sMsgBase = sMsgBase.Replace("${" + (i + 1) + "}", sMsgValues[i].Replace("\\", "\\/"));
-
-                // escape remaining '\'
-                sMsgBase = sMsgBase.Replace("\\/", "\\");
             }
 
             // A literal backslash-n becomes a line break. This also applies when no values are
             // given.
             sMsgBase = sMsgBase.Replace(@"\n", "\n");
+
+            // escape remaining '\', after the line breaks, so that a value's backslash-n stays
+            if (sMsgValues!=null)
+                sMsgBase = sMsgBase.Replace("\\/", "\\");
             return sMsgBase;
         }
 
