@@ -71,7 +71,7 @@ namespace MultiSearch
             // When gbLoadFile is set, no request is made and the body is read from gsFileToSave
             // instead. Both flags are static, so they affect every caller.
             if (gbLoadFile)
-                return FileLoad();
+                return FileLoad(eDatasFormat);
 
             int i = sUrl.IndexOf('?');
 
@@ -136,7 +136,7 @@ namespace MultiSearch
         public static string FetchUrlGet(CookieContainer ccSession, string sUrl, string sReferer, NetworkCredential ncCredential, Encoding eDatasFormat)
         {
             if (gbLoadFile)
-                return FileLoad();
+                return FileLoad(eDatasFormat);
 
             HttpWebRequest sHttpWebRequest = (HttpWebRequest)WebRequest.Create(sUrl);
             sHttpWebRequest.Method = "GET";
@@ -184,10 +184,15 @@ namespace MultiSearch
             }
         }
 
-        private static string FileLoad()
+        private static string FileLoad(Encoding eDatasFormat)
         {
             string sDatas = null;
-            StreamReader swDatasIn = new StreamReader(gsFileToSave);
+            // read back with the encoding that FileWrite saved with
+            StreamReader swDatasIn;
+            if (eDatasFormat == null)
+                swDatasIn = new StreamReader(gsFileToSave);
+            else
+                swDatasIn = new StreamReader(gsFileToSave, eDatasFormat);
             if (swDatasIn != null)
             {
                 try{
