@@ -28,16 +28,22 @@ namespace MultiSearch
             StreamWriter fConfigFile = new StreamWriter(sConfigFile, false, Encoding.UTF8);
             if (fConfigFile != null)
             {
-                if (sHeader.Length > 0)
+                try
                 {
-                    fConfigFile.WriteLine(sHeader);
+                    if (sHeader.Length > 0)
+                    {
+                        fConfigFile.WriteLine(sHeader);
+                    }
+                    string sSepar = cSeparator.ToString();
+                    foreach (string[] asWriteData in lsData)
+                    {
+                        fConfigFile.WriteLine(String.Join(sSepar, asWriteData));
+                    }
                 }
-                string sSepar = cSeparator.ToString();
-                foreach (string[] asWriteData in lsData)
+                finally
                 {
-                    fConfigFile.WriteLine(String.Join(sSepar, asWriteData));
+                    fConfigFile.Close();
                 }
-                fConfigFile.Close();
             }
         }
 
@@ -51,16 +57,22 @@ namespace MultiSearch
             StreamWriter fConfigFile = new StreamWriter(sConfigFile, false, Encoding.UTF8);
             if (fConfigFile != null)
             {
-                if (sHeader.Length > 0)
+                try
                 {
-                    fConfigFile.WriteLine(sHeader);
+                    if (sHeader.Length > 0)
+                    {
+                        fConfigFile.WriteLine(sHeader);
+                    }
+                    string sSepar = cSeparator.ToString();
+                    foreach (string sKey in dData.Keys)
+                    {
+                        fConfigFile.WriteLine(sKey + sSepar + dData[sKey]);
+                    }
                 }
-                string sSepar = cSeparator.ToString();
-                foreach (string sKey in dData.Keys)
+                finally
                 {
-                    fConfigFile.WriteLine(sKey + sSepar + dData[sKey]);
+                    fConfigFile.Close();
                 }
-                fConfigFile.Close();
             }
         }
 
