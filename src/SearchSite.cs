@@ -614,16 +614,13 @@ namespace MultiSearch
 					{
 						nAttributite = sLowTitleContent.IndexOf('>', nTagStart);		//' end of the img tag
 
-						string sFoundTitle2;
-						nAttrEndOut = GetTagAttributeValue(nTagStart, nAttributite, "alt", 3, sTitleContent, sLowTitleContent, out sFoundTitle2);
+						nAttrEndOut = GetTagAttributeValue(nTagStart, nAttributite, "alt", 3, sTitleContent, sLowTitleContent, out sFoundTitle);
 
 						if (nAttrEndOut == 1)									//' this is not a link
 							continue;
 						
 						if (nAttrEndOut == 2)									//' this is not a valid value (no end found)
 							return;
-						
-						sFoundTitle = sFoundTitle2;
 					}
 				}
 				sTitleContent = null;

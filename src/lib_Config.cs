@@ -448,7 +448,6 @@ namespace MultiSearch
         public static void AddSpecialFolders(List<string[]> lsReturn)
         {
             string sSpecFold;
-            string[] sNameAndValue;
 
             string[] asSpecialFolderNames = System.Enum.GetNames(typeof(System.Environment.SpecialFolder));
             foreach (string sSpecFoldName in asSpecialFolderNames)
@@ -456,8 +455,7 @@ namespace MultiSearch
                 try
                 {
                     sSpecFold = System.Environment.GetFolderPath((System.Environment.SpecialFolder)System.Enum.Parse(typeof(System.Environment.SpecialFolder), sSpecFoldName));
-                    string[] sNameAndValue2 = { "${" + sSpecFoldName + "}", sSpecFold };
-                    sNameAndValue = sNameAndValue2;
+                    string[] sNameAndValue = { "${" + sSpecFoldName + "}", sSpecFold };
 
                     lsReturn.Add(sNameAndValue);
                 }
@@ -475,11 +473,9 @@ namespace MultiSearch
         /// </summary>
         public static void AddLocaleStrings(List<string[]> lsReturn)
         {
-            string[] sNameAndValue;
             foreach (string sLangKey in gdLang.Keys)
             {
-                string[] sNameAndValue2 = { "${lang:" + sLangKey + "}", gdLang[sLangKey] };
-                sNameAndValue = sNameAndValue2;
+                string[] sNameAndValue = { "${lang:" + sLangKey + "}", gdLang[sLangKey] };
                 lsReturn.Add(sNameAndValue);
             }
 

@@ -77,11 +77,10 @@ namespace MultiSearch
             if (bLogDisabled) return false;
 
             string[][] lasLog;
-            string[] asLogLine;
 
             try
             {
-                lasLog = new string[][] { asLogLine = new string[] { 
+                lasLog = new string[][] { new string[] { 
                     "Date",
                     "Time",
                     "Step",
@@ -138,8 +137,6 @@ namespace MultiSearch
 
             DateTime sDateTime;
             string[][] lasLog;
-            string[] asLogLine;
-            string[] asLogLineException;
 
             try
             {
@@ -147,7 +144,7 @@ namespace MultiSearch
                 sDateTime = DateTime.Now.ToUniversalTime();
 
                 if (eException == null)
-                    lasLog = new string[][] { asLogLine = new string[] {
+                    lasLog = new string[][] { new string[] {
                         sDateTime.ToShortDateString(),
                         sDateTime.ToLongTimeString(), // time, not date
                         gsStep,
@@ -156,7 +153,7 @@ namespace MultiSearch
                         null,
                         null} };
                 else
-                    lasLog = new string[][] { asLogLineException = new string[] {
+                    lasLog = new string[][] { new string[] {
                         sDateTime.ToShortDateString(),
                         sDateTime.ToLongTimeString(), // time, not date
                         gsStep,
@@ -197,8 +194,6 @@ namespace MultiSearch
 
             DateTime sDateTime;
             string[][] lasLog;
-            string[] asLogLine;
-            string[] asLogLineException;
             DateTime sLocalDateTime;
             string sMessage;
             Exception eException;
@@ -219,7 +214,7 @@ namespace MultiSearch
                     eException = (Exception)elMsgExcept.gloErrors[nIndex][2];
 
                     if (eException == null)
-                        lasLog[nIndex] = asLogLine = new string[] {
+                        lasLog[nIndex] = new string[] {
                             sDateTime.ToShortDateString(),
                             sDateTime.ToLongTimeString(), // time, not date
                             gsStep,
@@ -228,7 +223,7 @@ namespace MultiSearch
                             null,
                             null};
                     else
-                        lasLog[nIndex] = asLogLineException = new string[] {
+                        lasLog[nIndex] = new string[] {
                             sDateTime.ToShortDateString(),
                             sDateTime.ToLongTimeString(), // time, not date
                             gsStep,

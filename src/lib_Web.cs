@@ -234,10 +234,8 @@ namespace MultiSearch
         /// </summary>
         public static Process ClearMyTracks(int nWhatToCleanMask)
         {
-            string[] sCmd = new string[] { "rundll32.exe",
-                "InetCpl.cpl,ClearMyTracksByProcess " + nWhatToCleanMask };
-
-            return Process.Start(sCmd[0], sCmd[1]);
+            return Process.Start("rundll32.exe",
+                "InetCpl.cpl,ClearMyTracksByProcess " + nWhatToCleanMask);
         }
     }
 }
