@@ -398,8 +398,8 @@ namespace MultiSearch
 			int nFrom;		//' search in code from this position
 			int nStart; //' start of the result code in the page
 			int nEnd;		//' end of the result code in the page
-			int nAttributite;		//' deals with optional attribute
-			int nAttrEndOut;		//' deals with optional attribute
+			int nTagEnd;		//' end of the opening link tag, then of the img tag
+			int nAltRead;		//' result of reading the img tag's alt attribute
 
 			// search
 			nFrom = 0;
@@ -457,12 +457,12 @@ namespace MultiSearch
 
 					nFrom = nEnd;							// start next search from here.
 
-					nAttributite = sLowPageContent.IndexOf('>', nStart);		//' end of opening link tag
+					nTagEnd = sLowPageContent.IndexOf('>', nStart);		//' end of opening link tag
 
 					// GetTagAttributeValue returns 1 when the tag has no href, and that link is
 					// skipped. It returns 2 when a quoted value is unterminated, and the rest of
 					// the page is abandoned.
-					int nRead = GetTagAttributeValue(nStart, nAttributite, "href", 4, sPageContent, sLowPageContent, out sFoundUrl);
+					int nRead = GetTagAttributeValue(nStart, nTagEnd, "href", 4, sPageContent, sLowPageContent, out sFoundUrl);
 					if (nRead == 1)									//' this is not a link
 						continue;
 										
@@ -471,7 +471,7 @@ namespace MultiSearch
 
 					// The title is the raw inner HTML between the end of the opening tag and
 					// "</a>". Tags and entities are removed later.
-					sFoundTitle = sPageContent.Substring(nAttributite + 1, nEnd - nAttributite - 1);
+					sFoundTitle = sPageContent.Substring(nTagEnd + 1, nEnd - nTagEnd - 1);
 				}
 
 				// The title filter runs on this raw text, before tags are removed and before the
@@ -486,19 +486,19 @@ namespace MultiSearch
 				if (sFoundUrl2.Length == 0) continue;
 				
 				// relative url?
-				int nJsNetRead = sFoundUrl2.IndexOf('/');
+				int nFirstSlash = sFoundUrl2.IndexOf('/');
 
 				// A leading "/" is resolved against the scheme and host. A link with no "://", or
 				// with a "/" before the "://", is resolved against the page's directory.
-				if (nJsNetRead == 0)		// absolute path: add proto & host
+				if (nFirstSlash == 0)		// absolute path: add proto & host
 				{
 					sFoundUrl2 = sBaseUrl[0] + sFoundUrl2;
 				}
 				else
 				{
-					int nHtmlRead = sFoundUrl2.IndexOf("://");
+					int nProto = sFoundUrl2.IndexOf("://");
 				
-					if (nHtmlRead == -1 || nJsNetRead < nHtmlRead)		// no proto:// found, or / < proto, add base url
+					if (nProto == -1 || nFirstSlash < nProto)		// no proto:// found, or / < proto, add base url
 					{
 						sFoundUrl2 = sBaseUrl[1] + sFoundUrl2;
 					}
@@ -612,14 +612,14 @@ namespace MultiSearch
 
 					if (nTagStart > -1)
 					{
-						nAttributite = sLowTitleContent.IndexOf('>', nTagStart);		//' end of the img tag
+						nTagEnd = sLowTitleContent.IndexOf('>', nTagStart);		//' end of the img tag
 
-						nAttrEndOut = GetTagAttributeValue(nTagStart, nAttributite, "alt", 3, sTitleContent, sLowTitleContent, out sFoundTitle);
+						nAltRead = GetTagAttributeValue(nTagStart, nTagEnd, "alt", 3, sTitleContent, sLowTitleContent, out sFoundTitle);
 
-						if (nAttrEndOut == 1)									//' this is not a link
+						if (nAltRead == 1)									//' this is not a link
 							continue;
 						
-						if (nAttrEndOut == 2)									//' this is not a valid value (no end found)
+						if (nAltRead == 2)									//' this is not a valid value (no end found)
 							return;
 					}
 				}
@@ -701,35 +701,35 @@ namespace MultiSearch
 			// Positions are found in the lower-case copy but the value is cut from the original
 			// text. Both strings must therefore have the same length.
 			sValue = string.Empty;
-			int nAttributite = sLowPageContent.IndexOf(sLowAttribute + "=", nStart);		//' start of opening link tag
+			int nAttribute = sLowPageContent.IndexOf(sLowAttribute + "=", nStart);		//' start of opening link tag
 
-			if (nAttributite == -1 || nAttributite > nEnd)					//' this is not a link
+			if (nAttribute == -1 || nAttribute > nEnd)					//' this is not a link
 				return 1;	// continue
 
-			int nAttributiteEnd;
+			int nAttributeEnd;
 			// url could be encapsulated or not: <a href=url> title </a> or <a href="url"> title </a>
-			string sNextChar = sLowPageContent.Substring(nAttributite + nAttributeLen + 1, 1);
+			string sNextChar = sLowPageContent.Substring(nAttribute + nAttributeLen + 1, 1);
 			if (sNextChar == "\"" || sNextChar == "'")	//' url in quotes/'s - get closing quote/'
 			{
 				// This skips the attribute name, "=" and the opening quote. For example, for
 				// href="x", nAttributeLen is 4, so the value starts 4+2 characters after the "h".
-				nAttributite += nAttributeLen + 2;
-				nAttributiteEnd = sLowPageContent.IndexOf(sNextChar, nAttributite);
-				if (nAttributiteEnd == -1 || nAttributiteEnd > nEnd)					//' this is not a valid link
+				nAttribute += nAttributeLen + 2;
+				nAttributeEnd = sLowPageContent.IndexOf(sNextChar, nAttribute);
+				if (nAttributeEnd == -1 || nAttributeEnd > nEnd)					//' this is not a valid link
 					return 2;	// return
 
-				sValue = sPageContent.Substring(nAttributite, nAttributiteEnd - nAttributite);
+				sValue = sPageContent.Substring(nAttribute, nAttributeEnd - nAttribute);
 			}
 			else	//' no quotes - get first space, or end of tag
 			{
 				// An unquoted value ends at the first space, or at nEnd (the ">") when no space
 				// comes before it.
-				nAttributite += nAttributeLen + 1;
-				nAttributiteEnd = sLowPageContent.IndexOf(' ', nAttributite);
-				if (nAttributiteEnd == -1 || nAttributiteEnd > nEnd)					//' no space found
-					nAttributiteEnd = nEnd;	// use end of tag (the '>' char)
+				nAttribute += nAttributeLen + 1;
+				nAttributeEnd = sLowPageContent.IndexOf(' ', nAttribute);
+				if (nAttributeEnd == -1 || nAttributeEnd > nEnd)					//' no space found
+					nAttributeEnd = nEnd;	// use end of tag (the '>' char)
 
-				sValue = sPageContent.Substring(nAttributite, (nAttributiteEnd - nAttributite));
+				sValue = sPageContent.Substring(nAttribute, (nAttributeEnd - nAttribute));
 			}
 			sValue = HttpUtility.HtmlDecode(sValue);
 			return 0;
