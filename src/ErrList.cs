@@ -14,9 +14,9 @@ namespace MultiSearch
         public void TrackMessage(string sContextMsg, string[] sValues, Exception eWhatOccured)
         {
             string sCompleteMessage = lib_Log.ReplaceValuesInMessage(sContextMsg, sValues);
-            object[] CallWhere = new object[] { DateTime.Now, sCompleteMessage, eWhatOccured };
+            object[] loError = new object[] { DateTime.Now, sCompleteMessage, eWhatOccured };
             // datetime, message, ( exception )
-            gloErrors.Add(CallWhere);
+            gloErrors.Add(loError);
         }
     }
 }

@@ -137,7 +137,7 @@ namespace MultiSearch
 					glGlobal.EnableLogging(false);
 
 				// use logFile from main setup
-				string s = lib_Config.GetSettings("logFile", "global-log.csv");
+				string sLogFile = lib_Config.GetSettings("logFile", "global-log.csv");
 				// setup default values if not in setup settings
 				gsConfSearchTypes = lib_Config.GetSettings("configFileSearchTypes", "searchTypes.conf");
 				gsConfExcludedSites = lib_Config.GetSettings("configFileExcludedSites", "excludedSites.conf");
@@ -156,7 +156,7 @@ namespace MultiSearch
 				// replace spec keys by their values in file paths
 				foreach (string[] sa in glsSpec)
 				{
-					s = s.Replace(sa[(int)lib_Config.geSpec.Key], sa[(int)lib_Config.geSpec.Value]);
+					sLogFile = sLogFile.Replace(sa[(int)lib_Config.geSpec.Key], sa[(int)lib_Config.geSpec.Value]);
 					gsConfSearchTypes = gsConfSearchTypes.Replace(sa[(int)lib_Config.geSpec.Key], sa[(int)lib_Config.geSpec.Value]);
 					gsConfExcludedSites = gsConfExcludedSites.Replace(sa[(int)lib_Config.geSpec.Key], sa[(int)lib_Config.geSpec.Value]);
 					gsConfExcludedTitles = gsConfExcludedTitles.Replace(sa[(int)lib_Config.geSpec.Key], sa[(int)lib_Config.geSpec.Value]);
@@ -169,7 +169,7 @@ namespace MultiSearch
 				}
 				// update paths of log, type researches and excluded researches
 				// user file and directory, _not_ app file
-				lib_Log.gsLogFile = lib_Config.UserAppDataFile(s);
+				lib_Log.gsLogFile = lib_Config.UserAppDataFile(sLogFile);
 				gsConfSearchTypes = lib_Config.UserAppDataFile(gsConfSearchTypes);
 				gsConfExcludedSites = lib_Config.UserAppDataFile(gsConfExcludedSites);
 				gsConfExcludedTitles = lib_Config.UserAppDataFile(gsConfExcludedTitles);
@@ -185,12 +185,12 @@ namespace MultiSearch
 				gnMaxNbResultsTotal = lib_Config.GetSettings("maxNbResultsTotal", 100);
 				gnMaxNbResultsPerSite = lib_Config.GetSettings("maxNbResultsPerSite", 100);
 				gnDefaultNbResults = lib_Config.GetSettings("defaultNbResults", 30);
-				string sTemp = lib_Config.GetSettings("configSeparator", ";");
+				string sConfigSeparator = lib_Config.GetSettings("configSeparator", ";");
 				// The separator must be exactly one character. Any other length falls back to ";".
-				if (sTemp.Length != 1)
+				if (sConfigSeparator.Length != 1)
 					gcConfigSeparator = ';';
 				else
-					gcConfigSeparator = sTemp.ToCharArray()[0];
+					gcConfigSeparator = sConfigSeparator.ToCharArray()[0];
 
 				gsExportInvalidChars = lib_Config.GetSettings("exportInvalidChars", ";");
 				gbAllowEmptySearch = lib_Config.GetSettings("allowEmptySearch", false);

@@ -41,15 +41,15 @@ namespace MultiSearch
 
         private void Form2_Load(object sender, EventArgs e)
         {
-            int http = gsBaseUrl.IndexOf("://");
-            int base_dom = gsBaseUrl.IndexOf('/', http + 3);
-            int nStart = http;
-            int curps = gsBaseUrl.LastIndexOf('.', base_dom);
-            if (curps > -1)
-                curps = gsBaseUrl.LastIndexOf('.', curps - 1);
-            if (curps > -1)
-                nStart = curps;
-            string sBaseDomainName = gsBaseUrl.Substring(nStart, base_dom - nStart + 1);
+            int nStartHost = gsBaseUrl.IndexOf("://");
+            int nEndHost = gsBaseUrl.IndexOf('/', nStartHost + 3);
+            int nStart = nStartHost;
+            int nStartSub = gsBaseUrl.LastIndexOf('.', nEndHost);
+            if (nStartSub > -1)
+                nStartSub = gsBaseUrl.LastIndexOf('.', nStartSub - 1);
+            if (nStartSub > -1)
+                nStart = nStartSub;
+            string sBaseDomainName = gsBaseUrl.Substring(nStart, nEndHost - nStart + 1);
             tbxSearchUrl.Text = sBaseDomainName;
 
             txbNewExclusion.Text = gsLabel;

@@ -700,7 +700,7 @@ namespace MultiSearch
         Instance.ResultFound("This label is a fake result for debugging", FAKE_URL, FAKE_URL.ToLower());
 
       } else {
-        bool bDoneOnePage = true;
+        bool bSiteRunning = true;
         for (int i = 0; i < glsSearchSite.Count; i++) {
           // Mark every site as running before any thread starts. Otherwise the wait loop below
           // could see a site that has not started yet as finished and end early.
@@ -726,10 +726,10 @@ namespace MultiSearch
           // Wait on the UI thread without blocking it. Workers hand results over through Invoke,
           // which needs this thread to pump messages, so a blocking Join here would never return.
           // The loop ends once every site has cleared gbRunning.
-          while (bDoneOnePage) {
-            bDoneOnePage = false;
+          while (bSiteRunning) {
+            bSiteRunning = false;
             for (int i = 0; i < glsSearchSite.Count; i++) {
-              if (glsSearchSite[i].gbRunning) bDoneOnePage = true;
+              if (glsSearchSite[i].gbRunning) bSiteRunning = true;
             }
 
             // everybody knows this workaround ;-)
@@ -1040,9 +1040,9 @@ namespace MultiSearch
     private void msMainMenu_ItemClicked( object sender,ToolStripItemClickedEventArgs e) {
       // BeginInvoke queues the real handler, the overload taking a ToolStripItem. This event
       // handler returns before the menu action runs.
-      delegateMsMainMenuItemClicked lsParams = new delegateMsMainMenuItemClicked( msMainMenu_ItemClicked );
+      delegateMsMainMenuItemClicked fItemClicked = new delegateMsMainMenuItemClicked( msMainMenu_ItemClicked );
       Object[] loArgs               = new Object[] { e.ClickedItem };
-      BeginInvoke( lsParams, loArgs );
+      BeginInvoke( fItemClicked, loArgs );
     } // END msMainMenu_ItemClicked
 
     /// <summary>

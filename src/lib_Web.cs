@@ -82,33 +82,33 @@ namespace MultiSearch
                 sUrl = sUrl.Substring(0, i);
             }
 
-            HttpWebRequest sHttpWebRequest = (HttpWebRequest)WebRequest.Create(sUrl);
-            sHttpWebRequest.Method = "POST";
-            sHttpWebRequest.KeepAlive = true;
-            sHttpWebRequest.UserAgent = gsUserAgent;
-            sHttpWebRequest.CookieContainer = ccSession;
-            sHttpWebRequest.Referer = sReferer;
-            sHttpWebRequest.Credentials = ncCredential;
+            HttpWebRequest hwrRequest = (HttpWebRequest)WebRequest.Create(sUrl);
+            hwrRequest.Method = "POST";
+            hwrRequest.KeepAlive = true;
+            hwrRequest.UserAgent = gsUserAgent;
+            hwrRequest.CookieContainer = ccSession;
+            hwrRequest.Referer = sReferer;
+            hwrRequest.Credentials = ncCredential;
 
-            sHttpWebRequest.ContentType = "application/x-www-form-urlencoded";
+            hwrRequest.ContentType = "application/x-www-form-urlencoded";
             // The body goes out as bytes: a StreamWriter would put the encoding's preamble (the
             // UTF-8 byte order mark) before the parameters, beyond ContentLength.
             byte[] abParams = (eDatasFormat ?? new UTF8Encoding(false)).GetBytes(sParams);
-            sHttpWebRequest.ContentLength = abParams.Length;
+            hwrRequest.ContentLength = abParams.Length;
 
-            Stream swPostStream = sHttpWebRequest.GetRequestStream();
+            Stream stPostStream = hwrRequest.GetRequestStream();
             try
             {
-                swPostStream.Write(abParams, 0, abParams.Length);
+                stPostStream.Write(abParams, 0, abParams.Length);
             }
-            finally { swPostStream.Close(); }
+            finally { stPostStream.Close(); }
 
             string sDatas;
             StreamReader sr;
             if (eDatasFormat == null)
-                sr = new StreamReader(sHttpWebRequest.GetResponse().GetResponseStream());
+                sr = new StreamReader(hwrRequest.GetResponse().GetResponseStream());
             else
-                sr = new StreamReader(sHttpWebRequest.GetResponse().GetResponseStream(), eDatasFormat);
+                sr = new StreamReader(hwrRequest.GetResponse().GetResponseStream(), eDatasFormat);
             if (sr == null)
                 return string.Empty;
             try
@@ -138,17 +138,17 @@ namespace MultiSearch
             if (gbLoadFile)
                 return FileLoad(eDatasFormat);
 
-            HttpWebRequest sHttpWebRequest = (HttpWebRequest)WebRequest.Create(sUrl);
-            sHttpWebRequest.Method = "GET";
-            sHttpWebRequest.KeepAlive = true;
-            sHttpWebRequest.UserAgent = gsUserAgent;
-            sHttpWebRequest.CookieContainer = ccSession;
-            sHttpWebRequest.Referer = sReferer;
-            sHttpWebRequest.Credentials = ncCredential;
+            HttpWebRequest hwrRequest = (HttpWebRequest)WebRequest.Create(sUrl);
+            hwrRequest.Method = "GET";
+            hwrRequest.KeepAlive = true;
+            hwrRequest.UserAgent = gsUserAgent;
+            hwrRequest.CookieContainer = ccSession;
+            hwrRequest.Referer = sReferer;
+            hwrRequest.Credentials = ncCredential;
 
             string sDatas = string.Empty;
             // A non-success HTTP status throws a WebException here, so no body is returned for it.
-            WebResponse WResp = sHttpWebRequest.GetResponse(); // redir is automatic
+            WebResponse WResp = hwrRequest.GetResponse(); // redir is automatic
             try	{
                 StreamReader sr;
                 if (eDatasFormat == null)
@@ -188,17 +188,17 @@ namespace MultiSearch
         {
             string sDatas = null;
             // read back with the encoding that FileWrite saved with
-            StreamReader swDatasIn;
+            StreamReader srDatasIn;
             if (eDatasFormat == null)
-                swDatasIn = new StreamReader(gsFileToSave);
+                srDatasIn = new StreamReader(gsFileToSave);
             else
-                swDatasIn = new StreamReader(gsFileToSave, eDatasFormat);
-            if (swDatasIn != null)
+                srDatasIn = new StreamReader(gsFileToSave, eDatasFormat);
+            if (srDatasIn != null)
             {
                 try{
-                    sDatas = swDatasIn.ReadToEnd();
+                    sDatas = srDatasIn.ReadToEnd();
                 }
-                finally { swDatasIn.Close(); }
+                finally { srDatasIn.Close(); }
             }
             return sDatas;
         }
