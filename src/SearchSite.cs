@@ -800,19 +800,19 @@ namespace MultiSearch
 				// lower-case entries can match.
 				string sLowExcl = saExcl[0];
 				// 3 - exact match
-				if ((nOpt & 3) == 3)
+				if ((nOpt & (int)geExclSiteOpt.ExactMatch) == (int)geExclSiteOpt.ExactMatch)
 				{
 					if (sLowUrl == sLowExcl) return false;
 					continue;
 				}
 				// 1 - starts with
-				if ((nOpt & 1) == 1)
+				if ((nOpt & (int)geExclSiteOpt.StartsWith) == (int)geExclSiteOpt.StartsWith)
 				{
 					if (sLowUrl.StartsWith(sLowExcl)) return false;
 					continue;
 				}
 				// 2 - ends with
-				if ((nOpt & 2) == 2)
+				if ((nOpt & (int)geExclSiteOpt.EndsWith) == (int)geExclSiteOpt.EndsWith)
 				{
 					if (sLowUrl.EndsWith(sLowExcl)) return false;
 					continue;
@@ -836,7 +836,7 @@ namespace MultiSearch
 
 				string sTitleTmp;
 				string sCaseExcl;
-				if ((nOpt & 1) == 1)	// ignore case
+				if ((nOpt & (int)geExclTitleOpt.IgnoreCase) == (int)geExclTitleOpt.IgnoreCase)	// ignore case
 				{
 					sTitleTmp = sLowTitle;
 					sCaseExcl = saExcl[1].ToLower();
@@ -848,19 +848,19 @@ namespace MultiSearch
 				}
 
 				// 6 - contains
-				if ((nOpt & 6) == 6)
+				if ((nOpt & (int)geExclTitleOpt.Contains) == (int)geExclTitleOpt.Contains)
 				{
 					if (sTitleTmp.Contains(sCaseExcl)) return false;
 					continue;
 				}
 				// 2 - starts with
-				if ((nOpt & 2) == 2)
+				if ((nOpt & (int)geExclTitleOpt.StartsWith) == (int)geExclTitleOpt.StartsWith)
 				{
 					if (sTitleTmp.StartsWith(sCaseExcl)) return false;
 					continue;
 				}
 				// 4 - ends with
-				if ((nOpt & 4) == 4)
+				if ((nOpt & (int)geExclTitleOpt.EndsWith) == (int)geExclTitleOpt.EndsWith)
 				{
 					if (sTitleTmp.EndsWith(sCaseExcl)) return false;
 					continue;

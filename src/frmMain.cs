@@ -616,16 +616,16 @@ namespace MultiSearch
       if (glResults.Count >= gnMaxResultsTotal) return 0;
 
       // if this url is already recorded, leave
-      String sCompactUrl = srElement[5];
+      String sCompactUrl = srElement[(int)SearchSite.geResultCol.LowUrl];
       foreach(String[] srOneResult in glResults) {
-        if (srOneResult[5] == sCompactUrl) {
+        if (srOneResult[(int)SearchSite.geResultCol.LowUrl] == sCompactUrl) {
           return 1;
         }
       }
 
       // display the element & save it into glResults
       // compact the url if necessary
-      String sResultUrl = srElement[1];
+      String sResultUrl = srElement[(int)SearchSite.geResultCol.Url];
       String[] lsDelPrefix = { "http://www.", "http://" };
       foreach (String sPrefix in lsDelPrefix) {
         if (sResultUrl.StartsWith(sPrefix)) {
@@ -646,10 +646,10 @@ namespace MultiSearch
       }
 
       // add formatted result to the results list
-      String sResultDisplay = Program.gsResultRow.Replace( "${TITLE}",   srElement[0]);
+      String sResultDisplay = Program.gsResultRow.Replace( "${TITLE}",   srElement[(int)SearchSite.geResultCol.Title]);
       sResultDisplay        = sResultDisplay.Replace     ( "${URL}",     sResultUrl     );
-      sResultDisplay        = sResultDisplay.Replace     ( "${SOURCE}",  srElement[2]);
-      sResultDisplay        = sResultDisplay.Replace     ( "${RANK}",    srElement[3]);
+      sResultDisplay        = sResultDisplay.Replace     ( "${SOURCE}",  srElement[(int)SearchSite.geResultCol.Source]);
+      sResultDisplay        = sResultDisplay.Replace     ( "${RANK}",    srElement[(int)SearchSite.geResultCol.Rank]);
       lsbResults.Items.Add( sResultDisplay );
 
       // glResults and lsbResults are appended together, so a list box index is also a glResults
@@ -762,12 +762,12 @@ namespace MultiSearch
         log.CheckCall(true);
       } else {
 
-        String sDomain = glsLastFailedSite[3];
+        String sDomain = glsLastFailedSite[(int)SearchSite.geConf.UrlBasePage];
         int nPos = sDomain.IndexOf( "://" );
         if (nPos > -1) sDomain = sDomain.Substring( nPos + 3 );
         nPos = sDomain.IndexOf( '/' );
         if (nPos > -1) sDomain = sDomain.Substring( 0, nPos );
-        sDomain = glsLastFailedSite[0]  + " - " + sDomain;
+        sDomain = glsLastFailedSite[(int)SearchSite.geConf.Source]  + " - " + sDomain;
 
         log.ShowDialog( sDomain, geLastFailure, MessageBoxButtons.OK, MessageBoxIcon.Error );
 
@@ -824,7 +824,7 @@ namespace MultiSearch
       int nResultIndex = lsbResults.SelectedIndex;
       if (nResultIndex == -1) return;
 
-      String sUrl = glResults[nResultIndex][1];
+      String sUrl = glResults[nResultIndex][(int)SearchSite.geResultCol.Url];
       // Only absolute http or https URLs are opened. Anything else is ignored silently.
       if (!IsWebUrl(sUrl)) return;
 
@@ -903,14 +903,14 @@ namespace MultiSearch
         foreach (String[] psConfig in lsConfig) {
 
           // build url containing parameters
-          psConfig[3] = psConfig[3].Replace("${PARAMS}", lsSearchType[2]);
-          psConfig[4] = psConfig[4].Replace("${PARAMS}", lsSearchType[2]);
+          psConfig[(int)SearchSite.geConf.UrlBasePage] = psConfig[(int)SearchSite.geConf.UrlBasePage].Replace("${PARAMS}", lsSearchType[2]);
+          psConfig[(int)SearchSite.geConf.UrlNextPage] = psConfig[(int)SearchSite.geConf.UrlNextPage].Replace("${PARAMS}", lsSearchType[2]);
 
           // create instance, init its variables and add instance to results
           List<String[]> lsTitles = new List<String[]>();
           // Only exclusion rows whose text occurs in this site's lower-cased column 3 are handed
           // to the instance.
-          String sTitle = psConfig[3].ToLower();
+          String sTitle = psConfig[(int)SearchSite.geConf.UrlBasePage].ToLower();
           foreach (String[] sExcludeTitle in glsExcludedTitles) {
             if (sTitle.IndexOf( sExcludeTitle[0] ) > -1) {
               lsTitles.Add( sExcludeTitle );
@@ -1024,12 +1024,12 @@ namespace MultiSearch
       switch (loClick.Name) {
         case "tsmiResultExclude":
           frmExcludeUrl lfExclUrl = new frmExcludeUrl();
-          lfExclUrl.InitParameters( glResults[nResIndex][1] );
+          lfExclUrl.InitParameters( glResults[nResIndex][(int)SearchSite.geResultCol.Url] );
           lfExclUrl.ShowDialog( this );
         break;
         case "tsmiLabelExclude":
           frmExcludeLabel lfExclLabel = new frmExcludeLabel();
-          lfExclLabel.InitParameters( glResults[nResIndex][4], glResults[nResIndex][0] );
+          lfExclLabel.InitParameters( glResults[nResIndex][(int)SearchSite.geResultCol.BaseUrl], glResults[nResIndex][(int)SearchSite.geResultCol.Title] );
           lfExclLabel.ShowDialog( this );
         break;
       }
@@ -1152,8 +1152,8 @@ namespace MultiSearch
       try {
         foreach ( String[] lsOneResult in glResults ) {
           // Same scheme filter as double-click, so entries that are not web URLs are skipped.
-          if ( !IsWebUrl( lsOneResult[ 1 ] ) ) continue;
-          Process.Start( lsOneResult[ 1 ] );
+          if ( !IsWebUrl( lsOneResult[ (int)SearchSite.geResultCol.Url ] ) ) continue;
+          Process.Start( lsOneResult[ (int)SearchSite.geResultCol.Url ] );
         }
       } catch (Exception e) {
         Program.ExceptionMessage( e );
