@@ -8,10 +8,10 @@ using Xunit;
 namespace MultiSearch.Tests
 {
     /// <summary>
-    /// The jobs of the main window, driven through its handlers on a copy of the shipped profile,
+    /// What the main window does, driven through its handlers on a copy of the shipped profile,
     /// every fetch reading one page file.
     /// </summary>
-    public class JobTests : IDisposable
+    public class MainWindowTests : IDisposable
     {
         private static readonly string[] gsTestProfile = {
             "searchTypes.conf", "Test|test.conf|\nOther|other.conf||1\n",
