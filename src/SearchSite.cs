@@ -56,7 +56,7 @@ namespace MultiSearch
 			AttributsAutoName
 		};
 		/// <summary>
-		/// These values index the gnOption flags. Their order must match the order in which the
+		/// These values index the gbOption flags. Their order must match the order in which the
 		/// flags are filled.
 		/// </summary>
 		private enum geOption
@@ -106,7 +106,7 @@ namespace MultiSearch
 		private string gsCustomExtractEnd;
 		private int gnCustomRemoveEnd;
 		private string[] gsParamAutoName;
-		private bool[] gnOption;
+		private bool[] gbOption;
 
 		public int gnBlockedUrl;
 		public bool gbRunning;
@@ -149,9 +149,9 @@ namespace MultiSearch
 
 			// bit i of the options column sets geOption i
 			int nOptions = GetConfNumber(geConf.Options);
-			gnOption = new bool[Enum.GetNames(typeof(geOption)).Length];
-			for (int i = 0; i < gnOption.Length; i++)
-				gnOption[i] = (nOptions & (1 << i)) != 0;
+			gbOption = new bool[Enum.GetNames(typeof(geOption)).Length];
+			for (int i = 0; i < gbOption.Length; i++)
+				gbOption[i] = (nOptions & (1 << i)) != 0;
 
 			gsResultParameter = GetConfString(geConf.UrlExtractor);
 			gsDefaultAutoCompleteProtocol = GetConfString(geConf.DefaultProtocol);
@@ -252,7 +252,7 @@ namespace MultiSearch
 				string sPageContent;
 
 				Encoding encoding = Encoding.UTF8;	// use UTF8 as default for url encoding
-				if (gnOption[(int)geOption.EncodeDefault])	// site uses default encoding
+				if (gbOption[(int)geOption.EncodeDefault])	// site uses default encoding
 					encoding = Encoding.Default;
 
 				// page counter
@@ -287,7 +287,7 @@ namespace MultiSearch
 					if (!gbContinue) break;
 					
 					// send request, post or get
-					if (gnOption[(int)geOption.PostRequest])
+					if (gbOption[(int)geOption.PostRequest])
 					{
 						log.TrackMessage("URL(post): " + sUrl);
 						sPageContent = lib_Web.FetchUrlPost(cookies, sUrl, sReferer, null, encoding);
@@ -376,10 +376,10 @@ namespace MultiSearch
 		{
 			// HTML encoding, when enabled, is applied before URL encoding, so entities are
 			// URL-encoded as well.
-			if (gnOption[(int)geOption.EncodeAsHtml])
+			if (gbOption[(int)geOption.EncodeAsHtml])
 				sSearch = HttpUtility.HtmlEncode(sSearch);
 
-			if (gnOption[(int)geOption.EncodeDefault])
+			if (gbOption[(int)geOption.EncodeDefault])
 				return HttpUtility.UrlEncode(sSearch, Encoding.Default);
 			else
 				return HttpUtility.UrlEncode(sSearch, Encoding.UTF8);
@@ -438,10 +438,10 @@ namespace MultiSearch
 					// remove (n) char from start & end of url
 					sFoundUrl = sPageContent.Substring(nStart, nEnd - nStart - gnCustomRemoveEnd);
 
-					if (gnOption[(int)geOption.CustExtrDecodeUrl])
+					if (gbOption[(int)geOption.CustExtrDecodeUrl])
 						sFoundUrl = HttpUtility.UrlDecode(sFoundUrl);
 
-					if (gnOption[(int)geOption.CustExtrUnescapeJava])
+					if (gbOption[(int)geOption.CustExtrUnescapeJava])
 						sFoundUrl = sFoundUrl.Replace("\\/", "/");
 				}
 				else
@@ -527,7 +527,7 @@ namespace MultiSearch
 				}
 
 				// check for an embedded encoded url
-				if (gnOption[(int)geOption.EmbeddedUrl])
+				if (gbOption[(int)geOption.EmbeddedUrl])
 				{
 					// search for %3A://
 					int nFound = sLowFoundUrl.LastIndexOf("%3a//");
@@ -628,7 +628,7 @@ namespace MultiSearch
 				// cannot find a title from href
 				if (sFoundTitle.Length == 0)
 				{
-					if (!gnOption[(int)geOption.AllowEmptyTitle])		// empty title are forbidden
+					if (!gbOption[(int)geOption.AllowEmptyTitle])		// empty title are forbidden
 					{
 						continue;
 					}

@@ -9,7 +9,7 @@ namespace MultiSearch
     {
         public static string gsLogFile = "global-log.csv";
         public static bool gbShowDialog = true;
-        public static int gbDialogDetailsLevel = 1;
+        public static int gnDialogDetailsLevel = 1;
 
         /// <summary>
         /// Read once when the type is initialised.
@@ -135,18 +135,18 @@ namespace MultiSearch
         {
             if (bLogDisabled) return false;
 
-            DateTime sDateTime;
+            DateTime dtDateTime;
             string[][] lasLog;
 
             try
             {
                 // Date and Time are written in UTC, formatted with the current culture.
-                sDateTime = DateTime.Now.ToUniversalTime();
+                dtDateTime = DateTime.Now.ToUniversalTime();
 
                 if (eException == null)
                     lasLog = new string[][] { new string[] {
-                        sDateTime.ToShortDateString(),
-                        sDateTime.ToLongTimeString(), // time, not date
+                        dtDateTime.ToShortDateString(),
+                        dtDateTime.ToLongTimeString(), // time, not date
                         gsStep,
                         sMessage,
                         null,
@@ -154,8 +154,8 @@ namespace MultiSearch
                         null} };
                 else
                     lasLog = new string[][] { new string[] {
-                        sDateTime.ToShortDateString(),
-                        sDateTime.ToLongTimeString(), // time, not date
+                        dtDateTime.ToShortDateString(),
+                        dtDateTime.ToLongTimeString(), // time, not date
                         gsStep,
                         sMessage,
                         eException.GetType().Name,
@@ -192,9 +192,9 @@ namespace MultiSearch
             // An empty list writes nothing and returns false.
             if (bLogDisabled || elMsgExcept.gloErrors.Count == 0) return false;
 
-            DateTime sDateTime;
+            DateTime dtDateTime;
             string[][] lasLog;
-            DateTime sLocalDateTime;
+            DateTime dtLocalDateTime;
             string sMessage;
             Exception eException;
 
@@ -207,16 +207,16 @@ namespace MultiSearch
                 {
                     // Entries must follow ErrList's layout {DateTime, string, Exception}. A
                     // mismatched entry throws, is caught, and the method returns true.
-                    sLocalDateTime = (DateTime)elMsgExcept.gloErrors[nIndex][0];
+                    dtLocalDateTime = (DateTime)elMsgExcept.gloErrors[nIndex][0];
                     // each row keeps the time its error was collected, in UTC like the other rows
-                    sDateTime = sLocalDateTime.ToUniversalTime();
+                    dtDateTime = dtLocalDateTime.ToUniversalTime();
                     sMessage = (string)elMsgExcept.gloErrors[nIndex][1];
                     eException = (Exception)elMsgExcept.gloErrors[nIndex][2];
 
                     if (eException == null)
                         lasLog[nIndex] = new string[] {
-                            sDateTime.ToShortDateString(),
-                            sDateTime.ToLongTimeString(), // time, not date
+                            dtDateTime.ToShortDateString(),
+                            dtDateTime.ToLongTimeString(), // time, not date
                             gsStep,
                             sMessage,
                             null,
@@ -224,8 +224,8 @@ namespace MultiSearch
                             null};
                     else
                         lasLog[nIndex] = new string[] {
-                            sDateTime.ToShortDateString(),
-                            sDateTime.ToLongTimeString(), // time, not date
+                            dtDateTime.ToShortDateString(),
+                            dtDateTime.ToLongTimeString(), // time, not date
                             gsStep,
                             sMessage,
                             eException.GetType().Name,
