@@ -162,21 +162,7 @@ namespace MultiSearch
                         eException.Message,
                         eException.StackTrace} };
 
-                lock (oLockWrite) {
-                    // The header is written under the lock, so that no row written meanwhile is
-                    // cut off; an overwrite starts the file again with it.
-                    if (bOverwriteLog || !File.Exists(gsLogFile))
-                        CreateHeader();
-                    StreamWriter swLogger = null;
-                    try
-                    {
-                        swLogger = new StreamWriter(gsLogFile, true, geCsvFile);
-                        lib_FileCsv.WriteFile(swLogger, lasLog, -1);
-                    }
-                    finally {
-                        swLogger.Close();
-                    }
-                }
+                WriteRows(lasLog, bOverwriteLog);
             }
             catch { return true; }
             return false;
@@ -233,24 +219,31 @@ namespace MultiSearch
                             eException.StackTrace};
                 }
 
-                lock (oLockWrite) {
-                    // The header is written under the lock, so that no row written meanwhile is
-                    // cut off; an overwrite starts the file again with it.
-                    if (bOverwriteLog || !File.Exists(gsLogFile))
-                        CreateHeader();
-                    StreamWriter swLogger = null;
-                    try
-                    {
-                        swLogger = new StreamWriter(gsLogFile, true, geCsvFile);
-                        lib_FileCsv.WriteFile(swLogger, lasLog, -1);
-                    }
-                    finally {
-                        swLogger.Close();
-                    }
-                }
+                WriteRows(lasLog, bOverwriteLog);
             }
             catch { return true; }
             return false;
+        }
+
+        /// <summary>
+        /// Appends the rows to the log. The header is written under the same lock, so that no row
+        /// written meanwhile is cut off; an overwrite starts the file again with it.
+        /// </summary>
+        private void WriteRows(string[][] lasLog, bool bOverwriteLog)
+        {
+            lock (oLockWrite) {
+                if (bOverwriteLog || !File.Exists(gsLogFile))
+                    CreateHeader();
+                StreamWriter swLogger = null;
+                try
+                {
+                    swLogger = new StreamWriter(gsLogFile, true, geCsvFile);
+                    lib_FileCsv.WriteFile(swLogger, lasLog, -1);
+                }
+                finally {
+                    swLogger.Close();
+                }
+            }
         }
 
         public void ShowDialog(string sMsgBase, string[] sMsgValues, Exception eException)
